@@ -720,9 +720,7 @@ public class GamePlayXitoView : GamePlayTLMNView
             isDelayStartGame = true;
             if (model.data.time > 0)
             {
-                // TimeSpan.Seconds is only the seconds component, so a value of 90,000 ms shows as
-                // 30, not 90.
-                ShowStartTime(TimeSpan.FromMilliseconds(model.data.time).Seconds);
+                ShowStartTime((int)TimeSpan.FromMilliseconds(model.data.time).TotalSeconds);
             }
         }
         txtGameType.text = GamePlayBase<GamePlayXitoManager>.Instance.game_type + " cây";
@@ -794,7 +792,7 @@ public class GamePlayXitoView : GamePlayTLMNView
                 if (playerView[i].player.playerInfo.username == userName)
                 {
                     playerView[i].player.inTurn = true;
-                    playerView[i].StartCountDown(TimeSpan.FromMilliseconds(time).Seconds, 0);
+                    playerView[i].StartCountDown((int)TimeSpan.FromMilliseconds(time).TotalSeconds, 0);
                     // Indexes playerViewXito with the same i as playerView, which assumes both
                     // arrays list the same seats in the same order.
                     playerViewXito[i].DeActiveAllObject();
