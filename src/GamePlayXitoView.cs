@@ -585,7 +585,7 @@ public class GamePlayXitoView : GamePlayTLMNView
                     for (int k = 0; k < view.player.playerCards.Count; k++)
                     {
                         // Turns a card over only where the server's final card differs from the
-                        // one shown locally, such as a hidden card. The k bound keeps the read
+                        // one shown locally, such as a hidden card. The k bounds keep the reads
                         // inside the server's card array.
                         if (k < model.data.players[j].cards.Bytes.Length &&
                             model.data.players[j].cards.Bytes[k] != view.player.playerCards[k].cardId)
@@ -593,7 +593,7 @@ public class GamePlayXitoView : GamePlayTLMNView
                             view.player.playerCards[k].OnShowCard(view.player.playerCards[k].gameObj.transform.localPosition, Vector3.zero, 1, 0.1f * k, model.data.players[j].cards.Bytes[k]);
                         }
 
-                        if (model.data.players[j].bestCards != null)
+                        if (k < model.data.players[j].cards.Bytes.Length && model.data.players[j].bestCards != null)
                         {
                             for (int l = 0; l < model.data.players[j].bestCards.Bytes.Length; l++)
                             {

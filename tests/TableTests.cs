@@ -174,10 +174,12 @@ public class TableTests : IDisposable
 
     const string Finish = """{"type":"finish","data":{"players":[{"userName":"me","cards":[51,47,30],"bestCards":[51],"moneyExchange":-500},{"userName":"an","cards":[8,9,10],"bestCards":[8,9,10],"moneyExchange":500,"isBest":true}]}}""";
 
+    const string DealThree = """{"type":"deal","allData":{"players":[{"userName":"me","cards":[51,47,30]},{"userName":"an","cards":[52,52,10]}]}}""";
+
     [Fact]
     public void TheFinishShowsTheHandsTheResultsAndTheWinner()
     {
-        Play(Update, JoinAn, """{"type":"deal","allData":{"players":[{"userName":"me","cards":[51,47,30]},{"userName":"an","cards":[52,52,10]}]}}""");
+        Play(Update, JoinAn, DealThree);
         Play(Finish, "wait 1.1");
         Assert.True(Table.view.objFinishGame.activeSelf);
         Assert.Equal(new[] { "Cards/8", "Cards/9", "Cards/10" }, Enumerable.Range(0, 3).Select(i => Sprite(Card(Seat(1), i))));
@@ -189,6 +191,13 @@ public class TableTests : IDisposable
         Assert.True(Table.view.showCards.gameObject.activeSelf);
         Assert.Equal("Sám", Table.view.txtHighestCards.GetComponent<Text>().text);
         Assert.Equal(4, Table.view.showCards.childCount);
+    }
+
+    [Fact]
+    public void TheFinishWithFewerCardsThanShownStillShowsTheWinner()
+    {
+        Play(Update, JoinAn, DealThree, Finish.Replace("[51,47,30]", "[51,47]"), "wait 1.1");
+        Assert.Equal("+500", Seat(1).objMoneyExchange.GetComponent<Text>().text);
     }
 
     [Fact]
