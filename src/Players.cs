@@ -36,7 +36,6 @@ public class GamePlayXitoManager : GamePlayBase<GamePlayXitoManager>
             while (players.Exists(p => p.mSide == player.mSide)) player.mSide++;
         }
         players.Add(player);
-        SetCards(player, model.cards);
         return player;
     }
 
