@@ -87,21 +87,21 @@ public class GamePlayXitoView : GamePlayTLMNView
         allButtonBettings.Add((byte)ActionGameXiTo.CALL, btnTheo);
         allButtonBettings.Add((byte)ActionGameXiTo.BET, btnNhuong);
         // All bet buttons start disabled until HandChangeTurn enables the ones the server allows.
-        SetDisableButton(false);
+        SetEnableButton(false);
 
         CreatChatUI();
     }
 
-    public void SetDisableButton(bool b)
+    public void SetEnableButton(bool enable)
     {
-        btnTo.interactable = b;
-        btnToTatCa.interactable = b;
-        btnTo12.interactable = b;
-        btnTo14.interactable = b;
-        btnToX2.interactable = b;
-        btnUpBo.interactable = b;
-        btnTheo.interactable = b;
-        btnNhuong.interactable = b;
+        btnTo.interactable = enable;
+        btnToTatCa.interactable = enable;
+        btnTo12.interactable = enable;
+        btnTo14.interactable = enable;
+        btnToX2.interactable = enable;
+        btnUpBo.interactable = enable;
+        btnTheo.interactable = enable;
+        btnNhuong.interactable = enable;
     }
 
     void Betting(byte action)
@@ -568,7 +568,7 @@ public class GamePlayXitoView : GamePlayTLMNView
     }
     public IEnumerator ShowEfectWin(ActionGameXiToModel model)
     {
-        SetDisableButton(false);
+        SetEnableButton(false);
         yield return new WaitForSeconds(1f);
         objFinishGame.SetActive(true);
         Singleton<AudioManager>.Instance.PlaySound(AudioManager.SoundEfectCard.WIN, false);
@@ -811,7 +811,7 @@ public class GamePlayXitoView : GamePlayTLMNView
             // Each listed byte must be a key in allButtonBettings, or the lookup throws.
             if (allowedActions != null)
             {
-                SetDisableButton(false);
+                SetEnableButton(false);
                 for (int i = 0; i < allowedActions.Length; i++)
                 {
                     allButtonBettings[allowedActions[i]].interactable = true;
@@ -819,13 +819,13 @@ public class GamePlayXitoView : GamePlayTLMNView
             }
             else
             {
-                SetDisableButton(true);
+                SetEnableButton(true);
             }
 
         }
         else
         {
-            SetDisableButton(false);
+            SetEnableButton(false);
         }
     }
 
