@@ -423,10 +423,10 @@ public class GamePlayXitoView : GamePlayTLMNView
             }
             else
             {
-                int moi_cause_bai_hien_thi = player.player.playerCards.Count - 1;
-                if (moi_cause_bai_hien_thi >= 0 && player.player.playerCards[moi_cause_bai_hien_thi].gameObj != null)
+                int last_card = player.player.playerCards.Count - 1;
+                if (last_card >= 0 && player.player.playerCards[last_card].gameObj != null)
                 {
-                    player.player.playerCards[moi_cause_bai_hien_thi].OnShowCard(player.player.playerCards[moi_cause_bai_hien_thi].gameObj.transform.localPosition, Vector3.zero, 1, 0, cardID);
+                    player.player.playerCards[last_card].OnShowCard(player.player.playerCards[last_card].gameObj.transform.localPosition, Vector3.zero, 1, 0, cardID);
                 }
             }
         }
@@ -525,13 +525,13 @@ public class GamePlayXitoView : GamePlayTLMNView
 
         else
         {
-            Chi bestn = Chi.MauThau;
+            Chi best = Chi.MauThau;
             if (cards.Length == 5)
             {
-                var healthy = new ChiMauBinh(cards).GetResult();
-                if (bestn < healthy)
+                var result = new ChiMauBinh(cards).GetResult();
+                if (best < result)
                 {
-                    bestn = healthy;
+                    best = result;
                 }
             }
             else
@@ -554,16 +554,16 @@ public class GamePlayXitoView : GamePlayTLMNView
                     if (cards.Length >= 5)
                     {
                         Chi get_chi = CheckCardsResult(new_cards);
-                        if (get_chi > bestn)
+                        if (get_chi > best)
                         {
-                            bestn = get_chi;
+                            best = get_chi;
                         }
                     }
 
                 }
             }
 
-            return bestn;
+            return best;
         }
     }
     public IEnumerator ShowEfectWin(ActionGameXiToModel model)
@@ -579,7 +579,7 @@ public class GamePlayXitoView : GamePlayTLMNView
             if (view != null && view.player != null && view.player.playerCards != null && view.player.playerCards.Count > 0)
             {
 
-                int index_exchange_result = 0;
+                int index_result = 0;
                 if (model.data.players[j].cards != null)
                 {
                     for (int k = 0; k < view.player.playerCards.Count; k++)
@@ -617,16 +617,16 @@ public class GamePlayXitoView : GamePlayTLMNView
                     // overlay so they show above it. RestartGame moves them back under the player.
                     view.portCard.transform.SetParent(objFinishGame.transform);
                     view.portCard.transform.SetAsFirstSibling();
-                    index_exchange_result = 0;
+                    index_result = 0;
                     if (model.data.players[j].bestCards != null)
                     {
                         // The best-hand label index comes from the local rating of the server's
                         // bestCards. It is 0 when there are none.
-                        index_exchange_result = (int)CheckCardsResult(model.data.players[j].bestCards.Bytes);
+                        index_result = (int)CheckCardsResult(model.data.players[j].bestCards.Bytes);
                     }
                     if (view.resultFinish != null)
                     {
-                        view.resultFinish.GetComponent<Text>().text = template_result_string[index_exchange_result];
+                        view.resultFinish.GetComponent<Text>().text = template_result_string[index_result];
                         view.resultFinish.SetActive(true);
                     }
                 }
@@ -654,7 +654,7 @@ public class GamePlayXitoView : GamePlayTLMNView
                     // the Chi order.
                     if ((int)chi.GetResult() >= 2)
                     {
-                        ShowHighestCards(chi.bobaiChi.ToArray(), template_result_string[index_exchange_result]);
+                        ShowHighestCards(chi.bobaiChi.ToArray(), template_result_string[index_result]);
                     }
                 }
                 view.StopCountDown();
