@@ -185,8 +185,7 @@ public class GamePlayXitoView : GamePlayTLMNView
                     Transform tran_removed = (Transform)hashChips[lstSlostChip[i].chipValue];
                     for (int j = tran_removed.childCount - 1; j >= 0; j--)
                     {
-                        GameObject child = tran_removed.GetChild(j).gameObject;
-                        PoolBoss.Despawn(child.transform);
+                        PoolBoss.Despawn(tran_removed.GetChild(j));
                     }
                 }
                 yield return new WaitForSeconds(0.2f);
@@ -307,8 +306,7 @@ public class GamePlayXitoView : GamePlayTLMNView
             Transform tran_removed = (Transform)hashChips[lstSlostChip[i].chipValue];
             for (int j = tran_removed.childCount - 1; j >= 0; j--)
             {
-                GameObject child = tran_removed.GetChild(j).gameObject;
-                PoolBoss.Despawn(child.transform);
+                PoolBoss.Despawn(tran_removed.GetChild(j));
             }
         }
 
@@ -322,8 +320,7 @@ public class GamePlayXitoView : GamePlayTLMNView
             Transform tran_removed = (Transform)view.hashChips[lstSlostChip[i].chipValue];
             for (int j = tran_removed.childCount - 1; j >= 0; j--)
             {
-                GameObject child = tran_removed.GetChild(j).gameObject;
-                PoolBoss.Despawn(child.transform);
+                PoolBoss.Despawn(tran_removed.GetChild(j));
             }
         }
     }
@@ -519,8 +516,7 @@ public class GamePlayXitoView : GamePlayTLMNView
     {
         if (cards.Length < 5)
         {
-            ChiMauBinh player_chi = new ChiMauBinh(cards);
-            return player_chi.GetResult();
+            return new ChiMauBinh(cards).GetResult();
         }
 
         else
@@ -649,10 +645,7 @@ public class GamePlayXitoView : GamePlayTLMNView
                 if (model.data.players[j].isBest && model.data.players[j].bestCards != null)
                 {
                     ChiMauBinh chi = new ChiMauBinh(model.data.players[j].bestCards.Bytes);
-                    chi.GetResult();
-                    // The highest-hand banner is shown only for results of index 2 or higher in
-                    // the Chi order.
-                    if ((int)chi.GetResult() >= 2)
+                    if (chi.GetResult() >= Chi.Thu)
                     {
                         ShowHighestCards(chi.bobaiChi.ToArray(), template_result_string[index_result]);
                     }
@@ -679,8 +672,7 @@ public class GamePlayXitoView : GamePlayTLMNView
                 // that DrawCard's child-count check starts again from zero.
                 for (int k = player.portCard.transform.childCount - 1; k >= 0; k--)
                 {
-                    GameObject child = player.portCard.transform.GetChild(k).gameObject;
-                    Destroy(child);
+                    Destroy(player.portCard.transform.GetChild(k).gameObject);
                 }
                 player.player.playerCards.Clear();
                 player.btnInfo.transform.SetParent(player.transform);
@@ -692,8 +684,7 @@ public class GamePlayXitoView : GamePlayTLMNView
 
         for (int i = choseCards.childCount - 1; i >= 0; i--)
         {
-            GameObject child = choseCards.GetChild(i).gameObject;
-            Destroy(child);
+            Destroy(choseCards.GetChild(i).gameObject);
         }
 
         for (int i = showCards.childCount - 1; i >= 0; i--)
