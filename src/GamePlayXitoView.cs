@@ -138,26 +138,26 @@ public class GamePlayXitoView : GamePlayTLMNView
                 // When a player bets, the chip first takes the player's position. It is then
                 // reparented to the pot stack, and the tween carries it from that seat toward the
                 // pot.
-                trChip.transform.SetParent(pl.transform);
+                trChip.SetParent(pl.transform);
             }
             else
             {
-                trChip.transform.SetParent(trans);
+                trChip.SetParent(trans);
             }
-            trChip.transform.localPosition = Vector3.zero;
+            trChip.localPosition = Vector3.zero;
 
             // Each chip is stacked 5 units above the previous one, based on how many children the
             // target stack already has. The child count includes this chip, because it was
             // parented to trans earlier when pl was null.
             float y = trans.childCount * 5;
             float x = 0f;
-            trChip.transform.SetParent(trans);
-            trChip.transform.localScale = new Vector3(1, 1, 1);
-            trChip.transform.eulerAngles = new Vector3(-52, 0, 0);
+            trChip.SetParent(trans);
+            trChip.localScale = new Vector3(1, 1, 1);
+            trChip.eulerAngles = new Vector3(-52, 0, 0);
             // Pot rebuilds with no source player are placed at once, without a tween.
             if (pl == null)
             {
-                trChip.gameObject.transform.localPosition = new Vector3(x, y, 1);
+                trChip.localPosition = new Vector3(x, y, 1);
             }
             else
             {
@@ -355,7 +355,7 @@ public class GamePlayXitoView : GamePlayTLMNView
             // integer division rounds toward zero: with 5 cards the offsets are −2 through 2, so x
             // runs from −70 to 70. Cards further right get a slightly longer tween.
             iTween.MoveTo(this.cards[i],
-                iTween.Hash("x", 35f * Mathf.Floor((i - this.cards.Length / 2)), "time", 0.7f + Mathf.Floor(i - this.cards.Length / 2) * 0.05f,
+                iTween.Hash("x", 35f * Mathf.Floor(i - this.cards.Length / 2), "time", 0.7f + Mathf.Floor(i - this.cards.Length / 2) * 0.05f,
                 "easetype", iTween.EaseType.linear, "islocal", true));
         }
 
